@@ -97,4 +97,91 @@ CREATE PROCEDURE usp_GetNodeAndRepeaterVersion(OUT p_NodeVersion SMALLINT, OUT p
 CREATE PROCEDURE usp_GetNodeAndRepeaterToDVersion(OUT p_NodeVersion SMALLINT, OUT p_RepeaterVersion SMALLINT)
     SELECT NodeToDVersion, RepeaterToDVersion INTO p_NodeVersion, p_RepeaterVersion FROM PELVORIA_Version LIMIT 1 //
 
+-- That BCD is sent
+CREATE PROCEDURE usp_UpdateBwdChannelSentStatus(IN BCDMasterKey INT)
+    UPDATE PELVORIA_BwdChannelData SET StatusID = 1010, SentStatusFlag = 1, ModifiedTime = NOW() WHERE ID = BCDMasterKey //
+
+-- Stores the hub's ACK flags; ACKFlag 1 marks the sent BCDs acknowledged
+CREATE PROCEDURE usp_UpdateBCDACKStatus(IN p_ACKFlag INT, IN p_NoOfAttempts INT, IN p_BCDAlarmFlag INT, IN p_ModifiedBy VARCHAR(50))
+BEGIN
+    IF p_ACKFlag = 1 THEN
+        UPDATE PELVORIA_BwdChannelData SET StatusID = 1020, ModifiedTime = NOW() WHERE StatusID = 1010;
+    END IF;
+    UPDATE PELVORIA_BCDACKStatus SET ACKFlag = p_ACKFlag, NoOfAttempts = p_NoOfAttempts, BCDAlarmFlag = p_BCDAlarmFlag,
+        ModifiedBy = p_ModifiedBy, ModifiedTime = NOW();
+END //
+
+-- Stores a raw forward-channel packet, at CreatedTime or now
+CREATE PROCEDURE usp_InsertFwdChannelRawData(IN Rawdata VARCHAR(1000), IN CreatedTime DATETIME, OUT p_ErrorMsg VARCHAR(1000))
+BEGIN
+    DECLARE EXIT HANDLER FOR SQLEXCEPTION GET DIAGNOSTICS CONDITION 1 p_ErrorMsg = MESSAGE_TEXT;
+    INSERT INTO PELVORIA_FwdChannelRawData (Rawdata, CreatedTime) VALUES (Rawdata, COALESCE(CreatedTime, NOW()));
+    SET p_ErrorMsg = '';
+END //
+
+CREATE PROCEDURE usp_GetProfileQueueData()
+    SELECT * FROM PELVORIA_ProfileQueue WHERE CompletedFlag = 0 ORDER BY ID //
+
+CREATE PROCEDURE usp_UpdateProfileQueueStatus(IN p_ProfileID INT, IN p_CompletedFlag INT)
+    UPDATE PELVORIA_ProfileQueue SET CompletedFlag = p_CompletedFlag WHERE ID = p_ProfileID //
+
+CREATE PROCEDURE usp_GetNodeCurrentSetPoint()
+    SELECT * FROM PELVORIA_NodeCurrentSetPoint WHERE CompletedFlag = 0 ORDER BY ID //
+
+CREATE PROCEDURE usp_UpdateNodeCurrentSetPointStatus(IN p_CurrentSetPointID INT, IN p_CompletedFlag INT)
+    UPDATE PELVORIA_NodeCurrentSetPoint SET CompletedFlag = p_CompletedFlag WHERE ID = p_CurrentSetPointID //
+
+-- Queues the set point of each ToD-enabled group whose ToDTime has come today and that is not processed today,
+-- unless the group has one still open
+CREATE PROCEDURE usp_ToD(OUT p_ErrorMsg VARCHAR(300))
+BEGIN
+    DECLARE EXIT HANDLER FOR SQLEXCEPTION GET DIAGNOSTICS CONDITION 1 p_ErrorMsg = MESSAGE_TEXT;
+    INSERT INTO PELVORIA_NodeCurrentSetPoint (NodeID, NodeGroupID, SetPoint, DBSpan)
+    SELECT 0, g.NodeGroupID, g.SetPoint, g.DBSpan FROM PELVORIA_NodeGroupSetPoint g
+    WHERE g.IsToDEnabled = 1 AND g.ToDTime <= CURTIME() AND (g.BGToDProcessedDate IS NULL OR g.BGToDProcessedDate < CURDATE())
+        AND NOT EXISTS (SELECT 1 FROM PELVORIA_NodeCurrentSetPoint c WHERE c.NodeGroupID = g.NodeGroupID AND c.CompletedFlag = 0);
+    SET p_ErrorMsg = '';
+END //
+
+-- Nodes whose AmbOffset differs from what their processed forward-channel row reports
+CREATE PROCEDURE usp_GetNodesForAmbOffsetCmd()
+    SELECT n.ID AS NodeID, n.NodeName, n.AmbOffset, f.AmbOffset AS ReportedAmbOffset FROM PELVORIA_Nodes n
+    JOIN PELVORIA_FwdChannelData f ON f.OrginatorID = n.ID AND f.ProcessStatusID = 2410 WHERE n.AmbOffset <> f.AmbOffset ORDER BY n.ID //
+
+-- Queues again (1015) a node's latest set point BCD, sent or acknowledged longer ago than p_WaitInterval minutes,
+-- when the node reports a SetTemp off by more than p_SetpointTolerance
+CREATE PROCEDURE usp_FindAndResendBCD(IN p_WaitInterval INT, IN p_SetpointTolerance SMALLINT, OUT p_ErrorMsg VARCHAR(300))
+BEGIN
+    DECLARE EXIT HANDLER FOR SQLEXCEPTION GET DIAGNOSTICS CONDITION 1 p_ErrorMsg = MESSAGE_TEXT;
+    UPDATE PELVORIA_BwdChannelData b
+    JOIN PELVORIA_FwdChannelData f ON f.OrginatorID = b.NodeID AND f.ProcessStatusID = 2410
+    SET b.StatusID = 1015, b.ModifiedTime = NOW()
+    WHERE b.Command = 1 AND b.StatusID IN (1010, 1020) AND ABS(f.SetTemp - b.Param1) > p_SetpointTolerance
+        AND COALESCE(b.ModifiedTime, b.CreatedTime) < NOW() - INTERVAL p_WaitInterval MINUTE
+        AND b.ID = (SELECT MAX(l.ID) FROM PELVORIA_BwdChannelData l WHERE l.NodeID = b.NodeID AND l.Command = 1);
+    SET p_ErrorMsg = '';
+END //
+
+-- Nodes with no processed forward-channel row newer than p_WaitInterval minutes are defective, the others not
+CREATE PROCEDURE usp_FindAndUpdateDefectiveNode(IN p_WaitInterval INT, OUT p_ErrorMsg VARCHAR(300))
+BEGIN
+    DECLARE EXIT HANDLER FOR SQLEXCEPTION GET DIAGNOSTICS CONDITION 1 p_ErrorMsg = MESSAGE_TEXT;
+    UPDATE PELVORIA_Nodes n SET n.IsDefective = NOT EXISTS (SELECT 1 FROM PELVORIA_FwdChannelData f
+        WHERE f.OrginatorID = n.ID AND f.ProcessStatusID = 2410 AND f.CreatedTime > NOW() - INTERVAL p_WaitInterval MINUTE);
+    SET p_ErrorMsg = '';
+END //
+
+-- Moves at most p_Recordcount of the oldest finished BCDs (acknowledged, deleted) and of the oldest raw packets
+-- into their history tables
+CREATE PROCEDURE usp_MoveTransDataToHistory(IN p_Recordcount INT, OUT p_ErrorMsg VARCHAR(300))
+BEGIN
+    DECLARE EXIT HANDLER FOR SQLEXCEPTION GET DIAGNOSTICS CONDITION 1 p_ErrorMsg = MESSAGE_TEXT;
+    INSERT INTO PELVORIA_BwdChannelDataHistory
+        SELECT * FROM PELVORIA_BwdChannelData WHERE StatusID IN (1020, 1030) ORDER BY ID LIMIT p_Recordcount;
+    DELETE FROM PELVORIA_BwdChannelData WHERE StatusID IN (1020, 1030) ORDER BY ID LIMIT p_Recordcount;
+    INSERT INTO PELVORIA_FwdChannelRawDataHistory SELECT * FROM PELVORIA_FwdChannelRawData ORDER BY ID LIMIT p_Recordcount;
+    DELETE FROM PELVORIA_FwdChannelRawData ORDER BY ID LIMIT p_Recordcount;
+    SET p_ErrorMsg = '';
+END //
+
 DELIMITER ;
