@@ -496,7 +496,7 @@ namespace DorraTia
         /// <summary>
         /// To Create the time sync packet automatically
         /// </summary>
-        internal void CreateTimeSyncPacket()
+        public void CreateTimeSyncPacket()
         {
             try
             {
@@ -534,7 +534,7 @@ namespace DorraTia
                 objBwdChannelData.Param4 = (short.Parse(CurDate.ToString("dd"), System.Globalization.NumberStyles.HexNumber));
                 objBwdChannelData.Param5 = (short.Parse(CurDate.ToString("MM"), System.Globalization.NumberStyles.HexNumber));
                 objBwdChannelData.Param6 = Param6;
-                objBwdChannelData.Param7 = ParseInt16(CurDate.DayOfWeek.ToString());
+                objBwdChannelData.Param7 = ParseInt16((int)CurDate.DayOfWeek);
 
                 objCommon.DebugLog("Calling UpdateTimeSync");
 
@@ -588,6 +588,7 @@ namespace DorraTia
         {
             if (objDBComponent.InsertBwdChanneldata(objBwdChannelData, out intBCDId))
             {
+                intBCDMasterKey = objDBComponent.BCDMasterKey;
                 objCommon.DebugLog("Successfully inserted the BCD into DB");
                 return true;
             }

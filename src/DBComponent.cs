@@ -18,6 +18,12 @@ namespace DorraTia
             set { strErrorMsg = value; }
         }
 
+        private int intBCDMasterKey = 0;
+        public int BCDMasterKey
+        {
+            get { return intBCDMasterKey; }
+        }
+
         private Common objCommon = new Common();
 
         public short GetNetworkID()
@@ -174,9 +180,11 @@ namespace DorraTia
             objDB.AddOutParameter(dbCommand, "@BCDID", DbType.Int16, 4);
             objDB.AddOutParameter(dbCommand, "@p_ErrorMsg", DbType.String, 1000);
             objDB.AddInParameter(dbCommand, "@p_CreatedBy", DbType.String,objBwdChannelData.CreatedBy);
+            objDB.AddOutParameter(dbCommand, "@BCDMasterKey", DbType.Int32, 4);
             
             executeNonQuery(objDB, dbCommand);
             int16BCDID = Int16.Parse(dbCommand.Parameters["@BCDID"].Value.ToString());
+            Int32.TryParse(dbCommand.Parameters["@BCDMasterKey"].Value.ToString(), out intBCDMasterKey);
             if (dbCommand.Parameters["@p_ErrorMsg"].Value.ToString() == "")
             {
                 return true;

@@ -48,23 +48,24 @@ DELIMITER //
 
 CREATE FUNCTION getdate() RETURNS DATETIME RETURN NOW() //
 
--- Queues a BCD (1000); BCDID rolls over 1..255
+-- Queues a BCD (1000); BCDID rolls over 1..255; BCDMasterKey is the new row's ID
 CREATE PROCEDURE usp_InsertBwdChannelData(IN NetworkId SMALLINT, IN HopCntAndMsgType SMALLINT, IN NodeID INT,
     IN Command SMALLINT, IN Param1 SMALLINT, IN Param2 SMALLINT, IN Param3 SMALLINT, IN Param4 SMALLINT,
     IN Param5 SMALLINT, IN Param6 SMALLINT, IN Param7 SMALLINT, IN Priority SMALLINT, IN RoutingInfo VARCHAR(100),
-    IN SentStatusFlag SMALLINT, OUT BCDID SMALLINT, OUT p_ErrorMsg VARCHAR(1000), IN p_CreatedBy VARCHAR(50))
+    IN SentStatusFlag SMALLINT, OUT BCDID SMALLINT, OUT p_ErrorMsg VARCHAR(1000), IN p_CreatedBy VARCHAR(50),
+    OUT BCDMasterKey INT)
 BEGIN
     DECLARE EXIT HANDLER FOR SQLEXCEPTION
     BEGIN
-        SET BCDID = 0;
         GET DIAGNOSTICS CONDITION 1 p_ErrorMsg = MESSAGE_TEXT;
+        SET BCDID = 0, BCDMasterKey = 0;
     END;
     SET BCDID = COALESCE((SELECT b.BCDID FROM PELVORIA_BwdChannelData b ORDER BY b.ID DESC LIMIT 1), 0) % 255 + 1;
     INSERT INTO PELVORIA_BwdChannelData (BCDID, NetworkID, HopCntAndMsgType, NodeID, Command, Param1, Param2, Param3,
         Param4, Param5, Param6, Param7, Priority, RoutingInfo, SentStatusFlag, StatusID, CreatedBy, CreatedTime)
     VALUES (BCDID, NetworkId, HopCntAndMsgType, NodeID, Command, Param1, Param2, Param3,
         Param4, Param5, Param6, Param7, Priority, RoutingInfo, SentStatusFlag, 1000, p_CreatedBy, NOW());
-    SET p_ErrorMsg = '';
+    SET BCDMasterKey = LAST_INSERT_ID(), p_ErrorMsg = '';
 END //
 
 -- The BCDs for the hub to send: queued or queued again, highest priority first, then oldest

@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using Xunit;
 
 namespace DorraTia.Tests
@@ -109,6 +111,28 @@ namespace DorraTia.Tests
             Assert.True(objBuilder.UpdateTimeSync(new BwdChannelData { NetworkID = 16, Param1 = 0x31 }, false));
             Assert.False(new DBComponent().CheckAndUpdateTimeSyncConfig(0));
             Assert.Equal(new[] { "6 5 10 16 48", "6 5 10 16 49" }, Queued("Command Priority HopCntAndMsgType NetworkID Param1"));
+        }
+
+        [Fact]
+        public void CreateTimeSyncPacketQueuesTodaysTimeAndRecordsSync()
+        {
+            new BCDCommandBuilder().CreateTimeSyncPacket();
+            DateTime dtNow = DateTime.Now;
+            Assert.Equal(new[] { "0 6 5 16 " + int.Parse(dtNow.ToString("dd"), NumberStyles.HexNumber) + " " + (int)dtNow.DayOfWeek },
+                Queued("NodeID Command Priority NetworkID Param4 Param7"));
+            Assert.False(new DBComponent().CheckAndUpdateTimeSyncConfig(0));
+        }
+
+        [Fact]
+        public void BCDIdAndBCDMasterKeyNameTheQueuedRowAndBCDIdRollsOverAfter255()
+        {
+            Query("INSERT INTO PELVORIA_BwdChannelData (BCDID, StatusID) VALUES (255, 1030)");
+            BCDCommandBuilder objBuilder = new BCDCommandBuilder();
+            Assert.True(objBuilder.ChangeKeypadLock(1, 0, true));
+            Assert.Equal(1, objBuilder.BCDId);
+            Assert.Equal(new[] { objBuilder.BCDMasterKey + " 1" }, Queued("ID BCDID"));
+            Assert.True(new DBComponent().UpdateBwdChannelData(objBuilder.BCDMasterKey));
+            Assert.Empty(Queued("ID"));
         }
 
         [Fact]

@@ -54,6 +54,17 @@ namespace DorraTia.Tests
         }
 
         [Fact]
+        public void CheckAndUpdateTimeSyncConfigSaysSyncIsDueUntilRecordedAndAgainAfterInterval()
+        {
+            DBComponent objDBComponent = new DBComponent();
+            Assert.True(objDBComponent.CheckAndUpdateTimeSyncConfig(0));
+            Assert.True(objDBComponent.CheckAndUpdateTimeSyncConfig(1));
+            Assert.False(objDBComponent.CheckAndUpdateTimeSyncConfig(0));
+            Query("UPDATE PELVORIA_TimeSyncConfig SET LastSyncTime = NOW() - INTERVAL 1441 MINUTE");
+            Assert.True(objDBComponent.CheckAndUpdateTimeSyncConfig(0));
+        }
+
+        [Fact]
         public void InsertFwdChannelRawdataStoresPacketAtGivenTimeOrNow()
         {
             DBComponent objDBComponent = new DBComponent();
