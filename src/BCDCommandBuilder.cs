@@ -577,7 +577,7 @@ namespace DorraTia
                 return true;
             }
             else
-                return true;
+                return false;
         }
 
         /// <summary>
@@ -819,6 +819,8 @@ namespace DorraTia
             intparam2 = ParseInt16(SetPointHighLimit);
             intparam1Reference = ParseInt16(SetpointLowLimit);
             intparam2Reference = ParseInt16(SetPointHighLimit);
+            DBintparam1 = ParseInt16(SetpointLowLimit);
+            DBintparam2 = ParseInt16(SetPointHighLimit);
 
             return SendBCDCommand(NodeID, NodeGroupID, constSettempLimits);
         }

@@ -183,7 +183,7 @@ namespace DorraTia
             objDB.AddOutParameter(dbCommand, "@BCDMasterKey", DbType.Int32, 4);
             
             executeNonQuery(objDB, dbCommand);
-            int16BCDID = Int16.Parse(dbCommand.Parameters["@BCDID"].Value.ToString());
+            Int16.TryParse(dbCommand.Parameters["@BCDID"].Value.ToString(), out int16BCDID);
             Int32.TryParse(dbCommand.Parameters["@BCDMasterKey"].Value.ToString(), out intBCDMasterKey);
             if (dbCommand.Parameters["@p_ErrorMsg"].Value.ToString() == "")
             {

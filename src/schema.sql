@@ -58,7 +58,6 @@ BEGIN
     DECLARE EXIT HANDLER FOR SQLEXCEPTION
     BEGIN
         GET DIAGNOSTICS CONDITION 1 p_ErrorMsg = MESSAGE_TEXT;
-        SET BCDID = 0, BCDMasterKey = 0;
     END;
     SET BCDID = COALESCE((SELECT b.BCDID FROM PELVORIA_BwdChannelData b ORDER BY b.ID DESC LIMIT 1), 0) % 255 + 1;
     INSERT INTO PELVORIA_BwdChannelData (BCDID, NetworkID, HopCntAndMsgType, NodeID, Command, Param1, Param2, Param3,

@@ -61,7 +61,9 @@ namespace DorraTia.Tests
             BCDCommandBuilder objBuilder = new BCDCommandBuilder();
             Assert.True(objBuilder.ChangeSetPointLimit(0, 1, 60, 80, 3, 5));
             Assert.True(objBuilder.ChangeSetPointLimit(2, 0, 62, 78));
-            Assert.Equal(new[] { "1 9 60 80 0", "2 9 3 5 0", "3 9 60 80 0", "2 9 62 78 0" }, Queued(Params));
+            Assert.True(objBuilder.ChangeSetPointLimit(0, 1, 61, 79));
+            Assert.Equal(new[] { "1 9 60 80 0", "2 9 3 5 0", "3 9 60 80 0", "2 9 62 78 0", "1 9 61 79 0", "2 9 61 79 0",
+                "3 9 61 79 0" }, Queued(Params));
         }
 
         [Fact]
@@ -111,6 +113,16 @@ namespace DorraTia.Tests
             Assert.True(objBuilder.UpdateTimeSync(new BwdChannelData { NetworkID = 16, Param1 = 0x31 }, false));
             Assert.False(new DBComponent().CheckAndUpdateTimeSyncConfig(0));
             Assert.Equal(new[] { "6 5 10 16 48", "6 5 10 16 49" }, Queued("Command Priority HopCntAndMsgType NetworkID Param1"));
+            Query("RENAME TABLE PELVORIA_BwdChannelData TO PELVORIA_BwdChannelDataOff");
+            try
+            {
+                Assert.False(objBuilder.UpdateTimeSync(new BwdChannelData { NetworkID = 16 }, false));
+            }
+            finally
+            {
+                Query("RENAME TABLE PELVORIA_BwdChannelDataOff TO PELVORIA_BwdChannelData");
+            }
+            Assert.Contains("pelvoria_bwdchanneldata", objBuilder.ErrorMessage.ToLower());
         }
 
         [Fact]
