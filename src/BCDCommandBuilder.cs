@@ -288,7 +288,7 @@ namespace DorraTia
             }
             Boolean blnNodeDBFlag = false;
 
-            if (blnDeltaSetpointFlag & Command == Convert.ToInt16(constSetTemp))
+            if (blnDeltaSetpointFlag & Command == constSetTemp)
             {
                 dtNodeCurrentSetpoint = objDBComponent.GetNodeCurrentSetpointForAllNodes();
                 intDeltaSetpoint = DBintparam1;
@@ -315,7 +315,7 @@ namespace DorraTia
                     {
                         blnNodeDBFlag = false;
                     }
-                    if (Command == Convert.ToInt16(constSetTemp))
+                    if (Command == constSetTemp)
                     {
                         if (blnNodeDBFlag)
                         {
@@ -326,8 +326,8 @@ namespace DorraTia
                         else
                         {
                             intparam1 = intparam1Reference;
-                            intparam2 = ParseInt16(((Int16)DBintparam2 & (Int16)224));
-                            intparam3 = ParseInt16(0);
+                            intparam2 = ParseInt16(DBintparam2 & 224);
+                            intparam3 = 0;
                         }
                          if (blnDeltaSetpointFlag)
                         {
@@ -335,7 +335,7 @@ namespace DorraTia
                         }
                        
                     }
-                    if (Command == Convert.ToInt16(constSettempLimits))
+                    if (Command == constSettempLimits)
                     {
 
                         if (blnNodeDBFlag)
@@ -366,7 +366,7 @@ namespace DorraTia
             }
             else if (intNodeID != 0)        //For Individual Node
             {
-                if (Command == Convert.ToInt16(constSetTemp))
+                if (Command == constSetTemp)
                 {
                     intparam1 = DBintparam1;
                     intparam2 = DBintparam2;
@@ -377,7 +377,7 @@ namespace DorraTia
                         intparam1 = getNodeDeltaTemp(dtNodeCurrentSetpoint, intNodeID);
                     }
                 }
-                if (Command == Convert.ToInt16(constSettempLimits))
+                if (Command == constSettempLimits)
                 {
 
                     intparam1 = intparam1Reference;
@@ -441,7 +441,7 @@ namespace DorraTia
 
                 objBwdChannelData.Command = Byte.Parse(Command.ToString());
 
-                switch (Int32.Parse(Command.ToString()))
+                switch (Command)
                 {
                     case constSetTemp:
                         objBwdChannelData.Param1 = intparam1;
@@ -562,7 +562,7 @@ namespace DorraTia
 
             objBwdChannelData.Command = constTimeSync;
 
-            objBwdChannelData.Priority = ParseInt16(Convert.ToInt16(PriorityFlag.VeryHigh).ToString());
+            objBwdChannelData.Priority = Convert.ToInt16(PriorityFlag.VeryHigh);
 
             objCommon.DebugLog("Priority:" + objBwdChannelData.Priority.ToString());
 
@@ -654,7 +654,7 @@ namespace DorraTia
                 String routeingStr = dvNodeRoutingInfo[0]["RoutingInfo"].ToString().Trim();
                 
                 if(routeingStr.Contains(',')){
-                    String[] routeInfoStr = routeingStr.Split(char.Parse(","));
+                    String[] routeInfoStr = routeingStr.Split(',');
                     objBwdChannelData.RoutingInfo = routeInfoStr[0];
                 }
                 else{
@@ -709,7 +709,7 @@ namespace DorraTia
             
             DBintparam2 = ParseInt16(96 + DBSpan);
 
-            DBintparam3 = ParseInt16(0);
+            DBintparam3 = 0;
             return SendBCDCommand(NodeID, NodeGroupID, constSetTemp);
         }
 
@@ -723,12 +723,12 @@ namespace DorraTia
         public bool ChangeOccState(int intNodeID, int NodeGroupID)
         {
             #region Declare and Initialize Local Variables
-            DBintparam1 = ParseInt16(72);
-            ReferenceParam1 = ParseInt16(72);
+            DBintparam1 = 72;
+            ReferenceParam1 = 72;
             int intDBSpan = 31;
             DBintparam2 = ParseInt16(32 + intDBSpan);
 
-            DBintparam3 = ParseInt16(64);
+            DBintparam3 = 64;
             bool blnReturnStatus = false;
             #endregion
 
