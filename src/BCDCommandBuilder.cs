@@ -734,7 +734,7 @@ namespace DorraTia
 
             if (intNodeID == 0)             //For Group Zone
             {
-                int intCommand = 1;
+                int intCommand = constSetTemp;
                 DataSet dsNodeDetails = objDBComponent.GetNodeDetailsAndOccState(NodeGroupID);
                 objCommon.DebugLog("Node Group ID : " + NodeGroupID.ToString());
                 objCommon.DebugLog("Node Count:" + dsNodeDetails.Tables[0].Rows.Count);
@@ -751,7 +751,7 @@ namespace DorraTia
                         intOccState =Int32.Parse(drNode["OccState"].ToString());
                     }
 
-                    if (intCommand == 1)
+                    if (intCommand == constSetTemp)
                     {
                         
                         if (intOccState != 0)
