@@ -428,9 +428,7 @@ namespace DorraTia
         /// <returns></returns>
         private bool sendBCDCommandToNode(int NodeID, int Command)
         {
-                BwdChannelData objBwdChannelData = new BwdChannelData();
-
-                objBwdChannelData = GetNodeInfo(NodeID);
+                BwdChannelData objBwdChannelData = GetNodeInfo(NodeID);
 
                 if (objBwdChannelData.NodeID == 0)
                 {

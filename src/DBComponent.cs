@@ -89,9 +89,7 @@ namespace DorraTia
             Database objDB = DatabaseFactory.CreateDatabase();
             string sqlCommand = "SELECT HopCount, NetworkID, OrginatorID, RoutingInfo FROM PELVORIA_FwdChannelData WHERE ProcessStatusID=2410";
             DbCommand dbCommand = objDB.GetSqlStringCommand(sqlCommand);
-            DataSet objDataSet = null;
-            objDataSet = objDB.ExecuteDataSet(dbCommand);
-            return objDataSet;
+            return objDB.ExecuteDataSet(dbCommand);
         }
         public bool UpdateBwdChannelData(int BCDMasterKey)
         {
@@ -153,9 +151,7 @@ namespace DorraTia
             Database objDB = DatabaseFactory.CreateDatabase();
             DbCommand dbCommand = objDB.GetStoredProcCommand("[usp_GetBCDDataForHub]");
             
-            DataSet objDataSet = null;
-            objDataSet = objDB.ExecuteDataSet(dbCommand);
-            return objDataSet;
+            return objDB.ExecuteDataSet(dbCommand);
         }
 
         public bool InsertBwdChanneldata(BwdChannelData objBwdChannelData,out short int16BCDID)
@@ -235,9 +231,7 @@ namespace DorraTia
             }
             DbCommand dbCommand = objDB.GetSqlStringCommand(sqlCommand);
             objDB.AddInParameter(dbCommand, "@p_NodeGroupID", DbType.Int32, NodeGroupID);
-            DataSet objDataSet = null;
-            objDataSet = objDB.ExecuteDataSet(dbCommand);
-            return objDataSet;
+            return objDB.ExecuteDataSet(dbCommand);
         }
 
         public DataSet GetNodeDetailsAndOccState(int NodeGroupID)
@@ -248,9 +242,7 @@ namespace DorraTia
                                           "  join PELVORIA_NodeGroupSetPoint c on c.NodeGroupID=b.NodeGroupID " + " WHERE b.NodeGroupID=@p_NodeGroupID and a.ProcessStatusID = 2410 ";
             DbCommand dbCommand = objDB.GetSqlStringCommand(sqlCommand);
             objDB.AddInParameter(dbCommand, "@p_NodeGroupID", DbType.Int32, NodeGroupID);
-            DataSet objDataSet = null;
-            objDataSet = objDB.ExecuteDataSet(dbCommand);
-            return objDataSet;
+            return objDB.ExecuteDataSet(dbCommand);
         }
         
         public DataSet GetNodeDetails(int NodeID)
@@ -259,9 +251,7 @@ namespace DorraTia
             string sqlCommand = "SELECT * FROM [PELVORIA_Nodes] WHERE ID=@p_NodeID ";
             DbCommand dbCommand = objDB.GetSqlStringCommand(sqlCommand);
             objDB.AddInParameter(dbCommand, "@p_NodeID", DbType.Int32, NodeID);
-            DataSet objDataSet = null;
-            objDataSet = objDB.ExecuteDataSet(dbCommand);
-            return objDataSet;
+            return objDB.ExecuteDataSet(dbCommand);
         }
         public DataSet GetNodeGroupDetails()
         {
@@ -272,9 +262,7 @@ namespace DorraTia
         {
             Database objDB = DatabaseFactory.CreateDatabase();
             DbCommand dbCommand = objDB.GetStoredProcCommand("[usp_GetProfileQueueData]");
-            DataSet objDataSet = null;
-            objDataSet = objDB.ExecuteDataSet(dbCommand);
-            return objDataSet;
+            return objDB.ExecuteDataSet(dbCommand);
         }
         public bool UpdateProfileQueueStatus(int intProfileID,bool blnCompletedFlag)
         {
@@ -321,25 +309,19 @@ namespace DorraTia
         {
             Database objDB = DatabaseFactory.CreateDatabase();
             DbCommand dbCommand = objDB.GetStoredProcCommand("[usp_GetNodesForAmbOffsetCmd]");
-            DataSet objDataSet = null;
-            objDataSet = objDB.ExecuteDataSet(dbCommand);
-            return objDataSet;
+            return objDB.ExecuteDataSet(dbCommand);
         }
         public DataTable GetNodeCurrentSetpoint()
         {
             Database objDB = DatabaseFactory.CreateDatabase();
             DbCommand dbCommand = objDB.GetStoredProcCommand("[usp_GetNodeCurrentSetPoint]");
-            DataSet objDataSet = null;
-            objDataSet = objDB.ExecuteDataSet(dbCommand);
-            return objDataSet.Tables[0];
+            return objDB.ExecuteDataSet(dbCommand).Tables[0];
         }
         public DataTable GetNodeCurrentSetpointForAllNodes()
         {
             Database objDB = DatabaseFactory.CreateDatabase();
             DbCommand dbCommand = objDB.GetStoredProcCommand("[usp_GetGridviewdata]");
-            DataSet objDataSet = null;
-            objDataSet = objDB.ExecuteDataSet(dbCommand);
-            return objDataSet.Tables[0];
+            return objDB.ExecuteDataSet(dbCommand).Tables[0];
         }
         
         private bool executeNonQuery(Database db, DbCommand dbcommand)
