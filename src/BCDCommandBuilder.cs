@@ -503,7 +503,7 @@ namespace DorraTia
                 string strNetworkID;
                 Int16 Param3;
                 Int16 Param6;
-                String temp;
+                String strHour;
 
 
                 strNetworkID = System.Configuration.ConfigurationSettings.AppSettings["NetworkID"].ToString();
@@ -514,10 +514,10 @@ namespace DorraTia
 
                 objCommon.DebugLog("Current Time:" + CurDate.ToString());
 
-                temp = CurDate.ToString("HH");
+                strHour = CurDate.ToString("HH");
 
                 //Mask first bit in Param3 for 24 hr clock.
-                Param3 = (Int16)((short.Parse(temp, System.Globalization.NumberStyles.HexNumber))
+                Param3 = (Int16)((short.Parse(strHour, System.Globalization.NumberStyles.HexNumber))
                     | short.Parse("80", System.Globalization.NumberStyles.HexNumber));
 
                 Param6 = (short.Parse(CurDate.ToString("yy")));
