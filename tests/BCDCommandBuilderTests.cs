@@ -5,7 +5,7 @@ using Xunit;
 namespace DorraTia.Tests
 {
     /// <summary>
-    /// The command jobs, as a calling service runs them: sample hub nodes 1 to 3 in group 1, node 2 IsDeadband,
+    /// The commands, as a calling service runs them: sample hub nodes 1 to 3 in group 1, node 2 IsDeadband,
     /// node 4 without a route
     /// </summary>
     public class BCDCommandBuilderTests : HubDatabaseTest
