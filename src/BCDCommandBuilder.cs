@@ -437,7 +437,7 @@ namespace DorraTia
                     return false;
                 }
 
-                objBwdChannelData.Command = Byte.Parse(Command.ToString());
+                objBwdChannelData.Command = Convert.ToByte(Command);
 
                 switch (Command)
                 {
@@ -524,7 +524,7 @@ namespace DorraTia
 
 
                 objBwdChannelData.MsgType = 10;//Int hopcnt+msgtype
-                objBwdChannelData.NetworkID = byte.Parse(short.Parse(strNetworkID + "0", System.Globalization.NumberStyles.AllowHexSpecifier).ToString());
+                objBwdChannelData.NetworkID = Convert.ToByte(short.Parse(strNetworkID + "0", System.Globalization.NumberStyles.AllowHexSpecifier));
                 objBwdChannelData.MsgLength = 15;
                 objBwdChannelData.Param1 = (short.Parse(CurDate.ToString("ss"), System.Globalization.NumberStyles.HexNumber));
                 objBwdChannelData.Param2 = (short.Parse(CurDate.ToString("mm"), System.Globalization.NumberStyles.HexNumber));
